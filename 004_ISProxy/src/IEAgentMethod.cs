@@ -1,5 +1,5 @@
 using Microsoft.Win32;
-using ISSupportDll;
+using ISSupport;
 
 namespace ISProxy
 {
@@ -11,16 +11,16 @@ namespace ISProxy
         /// <summary>
         /// すでに取得しているファイルをコピーする処理
         /// </summary>
-        CopyBack,
+        CopyBackIERegistry,
 
         /// <summary>
         /// ログに何か書く処理
         /// </summary>
-        WriteLog,
+        WriteLogFromIERegistry,
 
         /// <summary>
         /// Adds an application setting.
         /// </summary>
-        AddAppSetting
+        WriteAppSettingsFromIERegistry
     }
 }

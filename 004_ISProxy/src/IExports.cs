@@ -3,7 +3,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Text;
  using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
-using ISSupportDll._Shared;
+using ISSupport;
 
 namespace ISProxy
 {

@@ -11,6 +11,7 @@ namespace ISSupport
         string GetRegistrationDesc();
 
         bool IsShowRegCode();
+        bool IsTrialMode();
         bool IsExpired();
         void ShowExpiredDlg(IntPtr inParent);
 

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
+using ISSupport;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace InkSaver.Tests
+{
+    /// <summary>
+    /// Each test starts and ends with none of the program's registry keys or files.
+    /// </summary>
+    public abstract class IsolatedTest : IDisposable
+    {
+        protected const string UserKey = @"Software\WelsaFen\InkSaver";
+
+        protected IsolatedTest()
+        {
+            Clean();
+        }
+
+        public virtual void Dispose()
+        {
+            Clean();
+        }
+
+        protected static string SettingsFile(string inName)
+        {
+            return Path.Combine(Common.GetSettingsFolder(), inName);
+        }
+
+        protected static void SetMachineValue(string inName, object inValue)
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(UserKey))
+            {
+                key.SetValue(inName, inValue);
+            }
+        }
+
+        protected static string NewTempFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "InkSaverTest", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        private static void Clean()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\WelsaFen", false);
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\Internet Explorer\InternetRegistry", false);
+            Registry.LocalMachine.DeleteSubKeyTree(@"Software\WelsaFen", false);
+            string folder = Path.GetDirectoryName(Common.GetSettingsFolder());
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+            string temp = Path.Combine(Path.GetTempPath(), "InkSaverTest");
+            if (Directory.Exists(temp))
+            {
+                Directory.Delete(temp, true);
+            }
+        }
+    }
+}
