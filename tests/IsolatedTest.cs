@@ -30,6 +30,19 @@ namespace InkSaver.Tests
             return Path.Combine(Common.GetSettingsFolder(), inName);
         }
 
+        /// <summary>
+        /// A file of the checkout, such as a built program.
+        /// </summary>
+        protected static string Built(string inRelativePath)
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(folder, "InkSaver.sln")))
+            {
+                folder = Path.GetDirectoryName(folder.TrimEnd('/'));
+            }
+            return Path.Combine(folder, inRelativePath);
+        }
+
         protected static void SetMachineValue(string inName, object inValue)
         {
             using (var key = Registry.LocalMachine.CreateSubKey(UserKey))
