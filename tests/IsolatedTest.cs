@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using ISSupport;
 using Xunit;
@@ -41,6 +42,34 @@ namespace InkSaver.Tests
                 folder = Path.GetDirectoryName(folder.TrimEnd('/'));
             }
             return Path.Combine(folder, inRelativePath);
+        }
+
+        /// <summary>
+        /// Runs the action and gives back the caption of the message box it shows over the dialog,
+        /// closing it.
+        /// </summary>
+        protected static string MessageShownBy(Form inDialog, Action inAction)
+        {
+            string caption = null;
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (Form form in Application.OpenForms)
+                    {
+                        if (form != inDialog && form.Modal)
+                        {
+                            caption = form.Text;
+                            form.Close();
+                            timer.Stop();
+                            break;
+                        }
+                    }
+                };
+                timer.Start();
+                inAction();
+            }
+            return caption;
         }
 
         protected static void SetMachineValue(string inName, object inValue)

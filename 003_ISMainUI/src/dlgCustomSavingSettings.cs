@@ -2,7 +2,7 @@ namespace ISMainUI
 {
     using ISMainUI.Properties;
     using ISSupport;
-    using ISSupport.Settings.PerUser.PerPrinter;
+    using static ISSupport.Settings.PerUser.PerPrinter;
     using System;
     using System.ComponentModel;
     using System.Drawing;
