@@ -149,7 +149,7 @@ namespace ISSupport
 
         public static class PerMachine
         {
-            private static string Get(string inName, string inDefault)
+            private static T Get<T>(string inName, T inDefault)
             {
                 return GetValue(Registry.LocalMachine, cRegistryPath, inName, inDefault);
             }
@@ -166,7 +166,7 @@ namespace ISSupport
 
             public static bool GAEnabled
             {
-                get { return GetValue(Registry.LocalMachine, cRegistryPath, "GAEnabled", false); }
+                get { return Get("GAEnabled", false); }
             }
 
             public static string GACID
@@ -192,7 +192,7 @@ namespace ISSupport
 
             public static bool TSDriverLoaded
             {
-                get { return GetValue(Registry.LocalMachine, cRegistryPath, "TSDriverLoaded", false); }
+                get { return Get("TSDriverLoaded", false); }
                 set { Set("TSDriverLoaded", value); }
             }
         }
