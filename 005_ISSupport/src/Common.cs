@@ -234,13 +234,22 @@ namespace ISSupport
         }
 
         /// <summary>
+        /// The address of a file on the update server; null when no server is set.
+        /// </summary>
+        private static string GetServerFileUrl(string inName)
+        {
+            string serverUrl = Settings.PerMachine.ServerURL;
+            return string.IsNullOrEmpty(serverUrl) ? null : serverUrl.TrimEnd('/') + "/" + inName;
+        }
+
+        /// <summary>
         /// Copies DriverInfo.xml from the server into the settings folder; the old copy stays when
         /// no server is set or the fetch fails.
         /// </summary>
         public static void LoadDriverInfoFromServer()
         {
-            string serverUrl = Settings.PerMachine.ServerURL;
-            if (string.IsNullOrEmpty(serverUrl))
+            string url = GetServerFileUrl(cDriverInfoFile);
+            if (url == null)
             {
                 return;
             }
@@ -248,7 +257,7 @@ namespace ISSupport
             {
                 using (WebClient client = new WebClient())
                 {
-                    byte[] data = client.DownloadData(serverUrl.TrimEnd('/') + "/" + cDriverInfoFile);
+                    byte[] data = client.DownloadData(url);
                     Directory.CreateDirectory(GetSettingsFolder());
                     File.WriteAllBytes(GetDriverInfoFilename(), data);
                 }
@@ -303,8 +312,8 @@ namespace ISSupport
         /// </summary>
         public static UpdateResult UpdateCheck(bool inManual)
         {
-            string serverUrl = Settings.PerMachine.ServerURL;
-            if (string.IsNullOrEmpty(serverUrl))
+            string url = GetServerFileUrl("Update.txt");
+            if (url == null)
             {
                 return UpdateResult.NoUpdate;
             }
@@ -313,7 +322,7 @@ namespace ISSupport
             {
                 using (WebClient client = new WebClient())
                 {
-                    string[] lines = client.DownloadString(serverUrl.TrimEnd('/') + "/Update.txt").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] lines = client.DownloadString(url).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                     Version running = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version;
                     if (new Version(lines[0].Trim()) <= running)
                     {
