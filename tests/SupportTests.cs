@@ -128,8 +128,11 @@ namespace InkSaver.Tests
         }
 
         [Fact]
-        public void PrefsAnswerEmptyWithoutAService()
+        public void PrefsAnswerEmptyAndSavingTurnsOffWithoutAService()
         {
+            Settings.PerUser.SavingStatus = true;
+            ISPrefs.SetupSavingStatus();
+            Assert.False(Settings.PerUser.SavingStatus);
             Assert.Equal("", ISPrefs.GetRegisterUserName());
             Assert.Equal("", ISPrefs.GetCertDesc());
             Assert.Equal("", ISPrefs.GetProdVersion());

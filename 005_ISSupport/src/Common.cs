@@ -50,7 +50,7 @@ namespace ISSupport
             }
 
             /// <summary>
-            /// The values the settings dialog shows in its designer.
+            /// The settings of a printer or application with none stored.
             /// </summary>
             public void ResetToDefault()
             {

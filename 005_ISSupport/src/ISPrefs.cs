@@ -23,12 +23,12 @@ namespace ISSupport
         public static bool IsTrialMode() { return Call(s => s.IsTrialMode(), false); }
 
         /// <summary>
-        /// Saving stays on unless the service says the licence has expired; an unreachable service
-        /// reads as not expired.
+        /// Saving is on only while the service says the licence has not expired; a service that
+        /// can't be reached, or throws, counts as expired.
         /// </summary>
         public static void SetupSavingStatus()
         {
-            Settings.PerUser.SavingStatus = !Call(s => s.IsExpired(), false);
+            Settings.PerUser.SavingStatus = !Call(s => s.IsExpired(), true);
         }
     }
 }
