@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Threading;
@@ -147,6 +148,7 @@ namespace InkSaver.Tests
             SetStartType(Program_Hide);
             using (var main = new frmMain())
             {
+                main.Show();
                 Assert.Null(OpenSettings());
                 Assert.True(Field<NotifyIcon>(main, "notifyIcon").Visible);
                 Assert.False(main.Visible);
@@ -164,6 +166,7 @@ namespace InkSaver.Tests
             using (var changed = Common.CreateNotifyEvent("jp.co.melvofen.InkSaver.Settings.Changed", EventResetMode.AutoReset))
             using (var main = new frmMain())
             {
+                main.Show();
                 dlgCustomSavingSettings dialog = OpenSettings();
                 Assert.NotNull(dialog);
                 Assert.Equal(35, Find<TrackBar>(dialog, "tbInkLevel").Value);
@@ -200,8 +203,6 @@ namespace InkSaver.Tests
                 Assert.True(printer.Duplex);
                 Assert.Equal(SavingMethodType.Blending, printer.SavingMethod);
                 Assert.True(changed.WaitOne(0));
-                main.UpdateNotifyIcon();
-                Assert.Equal(ResourceIconBytes("IDI_ICON_DISABLE_INK"), IconBytes(Field<NotifyIcon>(main, "notifyIcon").Icon));
 
                 typeof(NotifyIcon).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<NotifyIcon>(main, "notifyIcon"), new object[] { EventArgs.Empty });
                 dialog = OpenSettings();
@@ -210,6 +211,52 @@ namespace InkSaver.Tests
                 Find<Button>(dialog, "btnCancel").PerformClick();
                 Assert.Null(OpenSettings());
                 Assert.Equal(60, printer.InkLevel);
+            }
+        }
+
+        private static T OpenForm<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().FirstOrDefault();
+        }
+
+        [Fact]
+        public void TheStartedProgramFollowsSettingsChangesASecondStartAndTheExitEvent()
+        {
+            var program = new Thread(() => ProgramType.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)) { IsBackground = true };
+            program.SetApartmentState(ApartmentState.STA);
+            program.Start();
+            try
+            {
+                Assert.True(WaitFor(() => OpenForm<dlgCustomSavingSettings>() != null), "the start opens the settings");
+                frmMain main = OpenForm<frmMain>();
+                Assert.NotNull(main);
+                Assert.False((bool)main.Invoke(new Func<bool>(() => main.Visible)));
+                Func<string, bool> iconIs = name => ResourceIconBytes(name).SequenceEqual(IconBytes(Field<NotifyIcon>(main, "notifyIcon").Icon));
+                Assert.True(iconIs("IDI_ICON_DISABLE_INK"), "no prefs service: the licence counts as expired");
+
+                Settings.PerUser.SavingStatus = true;
+                Common.NotifySettingChanged();
+                Assert.True(WaitFor(() => iconIs("IDI_ICON_APP_16")));
+
+                dlgCustomSavingSettings dialog = OpenForm<dlgCustomSavingSettings>();
+                dialog.Invoke(new Action(() =>
+                {
+                    Find<CheckBox>(dialog, "chkUseInkSaver").Checked = false;
+                    Find<Button>(dialog, "btnOK").PerformClick();
+                }));
+                Assert.True(WaitFor(() => iconIs("IDI_ICON_DISABLE_INK")));
+                Assert.Null(OpenForm<dlgCustomSavingSettings>());
+
+                Common.NotifyEvent("jp.co.melvofen.InkSaver.MainUI.Open");
+                Assert.True(WaitFor(() => OpenForm<dlgCustomSavingSettings>() != null), "a second start opens the settings again");
+            }
+            finally
+            {
+                // Application.Exit closes every form. Mono sends its quit message to the process's first
+                // WinForms thread, which in this test process is not always the program's, so the test
+                // waits for the forms to close rather than for Main to return.
+                Common.NotifyEvent("Global\\jp.co.melvofen.InkSaver.MainUI.Exit");
+                Assert.True(WaitFor(() => Application.OpenForms.Count == 0), "the exit event ends the program");
             }
         }
 

@@ -8,7 +8,8 @@ using ISSupport;
 namespace ISMainUI
 {
     /// <summary>
-    /// The main form Program runs. It is never shown: it holds the tray icon and opens the settings.
+    /// The main form Program runs. It loads, so that Program's event thread finds it in
+    /// Application.OpenForms, and hides as soon as it is shown: it holds the tray icon and opens the settings.
     /// </summary>
     public class frmMain : Form
     {
@@ -20,19 +21,16 @@ namespace ISMainUI
         public frmMain()
         {
             InitializeComponent();
-            // Program invokes on this form from its event thread, so the handle is made although the
-            // form is never shown.
-            CreateHandle();
             UpdateNotifyIcon();
-            if (Program.fStartFromPrograms != Program.StartType.Hide)
-            {
-                BeginInvoke(new Action(OpenSettingsWithoutBlocking));
-            }
         }
 
-        protected override void SetVisibleCore(bool value)
+        private void frmMain_Shown(object sender, EventArgs e)
         {
-            base.SetVisibleCore(false);
+            Hide();
+            if (Program.fStartFromPrograms != Program.StartType.Hide)
+            {
+                OpenSettingsWithoutBlocking();
+            }
         }
 
         private static string GetDefaultPrinter()
@@ -130,6 +128,8 @@ namespace ISMainUI
         this.ClientSize = new System.Drawing.Size(0, 0);
         this.Name = "frmMain";
         this.ShowInTaskbar = false;
+        this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
+        this.Shown += new System.EventHandler(this.frmMain_Shown);
         this.ResumeLayout(false);
 
         }
