@@ -85,17 +85,15 @@ namespace InkSaver.Tests
             return IconBytes((Icon)new ResourceManager("ISMainUI.Properties.Resources", typeof(frmMain).Assembly).GetObject(inName));
         }
 
+        private static T OpenForm<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().FirstOrDefault();
+        }
+
         private static dlgCustomSavingSettings OpenSettings()
         {
             Application.DoEvents();
-            foreach (Form form in Application.OpenForms)
-            {
-                if (form is dlgCustomSavingSettings)
-                {
-                    return (dlgCustomSavingSettings)form;
-                }
-            }
-            return null;
+            return OpenForm<dlgCustomSavingSettings>();
         }
 
         [Fact]
@@ -212,11 +210,6 @@ namespace InkSaver.Tests
                 Assert.Null(OpenSettings());
                 Assert.Equal(60, printer.InkLevel);
             }
-        }
-
-        private static T OpenForm<T>() where T : Form
-        {
-            return Application.OpenForms.OfType<T>().FirstOrDefault();
         }
 
         [Fact]
