@@ -45,6 +45,11 @@ namespace InkSaver.Tests
                 {
                     local.SetValue("UseInkSaver", 0);
                 }
+                // Too long a name for the user's own key: its copy fails, so it must stay.
+                using (var failing = printers.CreateSubKey(new string('p', 240)))
+                {
+                    failing.SetValue("InkLevel", 40);
+                }
             }
 
             Run(Agent, "copybackieregistry");
@@ -56,7 +61,7 @@ namespace InkSaver.Tests
             Assert.False(Settings.PerUser.PrinterSettigns("Local").UseInkSaver);
             using (var printers = Registry.CurrentUser.OpenSubKey(area + @"\ISPrinters"))
             {
-                Assert.Empty(printers.GetSubKeyNames());
+                Assert.Equal(new[] { new string('p', 240) }, printers.GetSubKeyNames());
             }
         }
 
@@ -70,7 +75,8 @@ namespace InkSaver.Tests
                 log.SetValue("2", "<Job Document=");
             }
 
-            Run(Agent, "WriteLogFromIERegistry");
+            // No ISPrinters key was left: the copy-back fails, and the log is still written.
+            Run(Agent, "CopyBackIERegistry WriteLogFromIERegistry");
 
             var doc = new XmlDocument();
             doc.Load(SettingsFile("Log.xml"));

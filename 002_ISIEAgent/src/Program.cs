@@ -21,18 +21,19 @@ namespace ISIEAgent
 				foreach (var arg in Environment.GetCommandLineArgs())
 				{
 					// Switches match case-insensitively against the enum names, and every matching
-					// argument runs its action in command-line order.
+					// argument runs its action in command-line order; a failing action, such as one
+					// whose key the protected session never made, does not stop the ones after it.
 					if (string.Compare(arg, IEAgentMethod.CopyBackIERegistry.ToString(), true) == 0)
 					{
-						CopyBackIERegistry();
+						Common.IgnoreError(CopyBackIERegistry);
 					}
 					else if (string.Compare(arg, IEAgentMethod.WriteLogFromIERegistry.ToString(), true) == 0)
 					{
-						WriteLogFromIERegistry();
+						Common.IgnoreError(WriteLogFromIERegistry);
 					}
 					else if (string.Compare(arg, IEAgentMethod.WriteAppSettingsFromIERegistry.ToString(), true) == 0)
 					{
-						WriteAppSettingsFromIERegistry();
+						Common.IgnoreError(WriteAppSettingsFromIERegistry);
 					}
 				}
 			});
@@ -141,7 +142,8 @@ namespace ISIEAgent
 				{
 					string printer = Common.DecodeSharedPrinter(subkey);
 					// A failure on one printer is ignored so that the remaining printers are still
-					// copied.
+					// copied; the subkey is deleted only after its settings are copied, so a failed
+					// one stays in place for a later run.
 					Common.IgnoreError(delegate()
 					{
 						Settings.PerUser.PerPrinter appPerPrinterSetting = Settings.PerUser.PrinterSettigns(printer);
@@ -149,9 +151,8 @@ namespace ISIEAgent
 						{
 							appPerPrinterSetting.CopyFromRegistry(k);
 						}
+						key.DeleteSubKey(subkey);
 					});
-					// The subkey is deleted even when copying its settings failed.
-					key.DeleteSubKey(subkey);
 				}
 			}
 			// Other components are notified once, after every printer has been processed.
