@@ -34,16 +34,18 @@ namespace ISMainUI
 
         public static bool PrintSamplePage(string inPrinterName, bool inForceMonochrome)
         {
-            PrintDocument doc = new PrintDocument();
-            doc.PrinterSettings.PrinterName = inPrinterName;
-            if (true == inForceMonochrome)
+            using (PrintDocument doc = new PrintDocument())
             {
-        		doc.DefaultPageSettings.Color = false;
-            }
-            doc.DocumentName = Common.ReplaceAppMacro(ISSupport.Properties.Resources.IDS_STRING_PRINT_CALIBRATION_PAGE);
-            doc.PrintPage += new PrintPageEventHandler(doc_PrintPage);
+                doc.PrinterSettings.PrinterName = inPrinterName;
+                if (true == inForceMonochrome)
+                {
+            		doc.DefaultPageSettings.Color = false;
+                }
+                doc.DocumentName = Common.ReplaceAppMacro(ISSupport.Properties.Resources.IDS_STRING_PRINT_CALIBRATION_PAGE);
+                doc.PrintPage += new PrintPageEventHandler(doc_PrintPage);
 
-            doc.Print();
+                doc.Print();
+            }
             return true;
         }
 
@@ -220,6 +222,7 @@ namespace ISMainUI
                     format.Alignment = StringAlignment.Center;
                     format.LineAlignment = StringAlignment.Center;
                     e.Graphics.DrawString(text, font, Brushes.Black, titleArea, format);
+                    format.Dispose();
                 }
 
 
@@ -236,6 +239,7 @@ namespace ISMainUI
                     format.Alignment = StringAlignment.Center;
                     format.LineAlignment = StringAlignment.Center;
                     e.Graphics.DrawString(text, font, Brushes.Black, textArea, format);
+                    format.Dispose();
                 }
 
 
@@ -256,7 +260,12 @@ namespace ISMainUI
                 float inkLevelH = kidH * resizedF;
 
                 if (inkLevelH == 0)
+                {
+                    // Each resource read made a new bitmap, so they are released here too.
+                    ch_bar.Dispose();
+                    ch_kid.Dispose();
                     return;
+                }
 
                 inkLevelH = inkLevelH > block_pitch * 25 / 32 ? block_pitch * 25 / 32 : inkLevelH;
 
@@ -299,22 +308,22 @@ namespace ISMainUI
                     int[] grapeSteped = { 0, 5, 10, 20, 30, 40, 50, 75 };
                     text = String.Format("{0} {2}% {1}", ISSupport.Properties.Resources.IDS_STRING_LINE_1_A, ISSupport.Properties.Resources.IDS_STRING_LINE_1_B, grapeSteped[i]);
                     SizeF blockSaving_textPos = e.Graphics.MeasureString(text, textFont1);
-                    e.Graphics.DrawString(text, textFont1, Brushes.Black, new PointF(scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - blockSaving_textPos.Height * 4.8f));
+                    e.Graphics.DrawString(text, textFont1, Brushes.Black, new PointF(inArea.Left + scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - blockSaving_textPos.Height * 4.8f));
 
                     text = ISSupport.Common.ReplaceAppMacro(ISSupport.Properties.Resources.IDS_STRING_LINE_2);
                     blockSaving_textPos = e.Graphics.MeasureString(text, textFont3);
-                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - blockSaving_textPos.Height * 3.2f));
+                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(inArea.Left + scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - blockSaving_textPos.Height * 3.2f));
 
 
 
 
                     text = ISSupport.Properties.Resources.IDS_STRING_LINE_3;
                     blockSaving_textPos = e.Graphics.MeasureString(text, textFont3);
-                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - blockSaving_textPos.Height * 2.1f));
+                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(inArea.Left + scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - blockSaving_textPos.Height * 2.1f));
 
                     text = ISSupport.Properties.Resources.IDS_STRING_LINE_4;
                     blockSaving_textPos = e.Graphics.MeasureString(text, textFont3);
-                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - (blockSaving_textPos.Height) * 1f));
+                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(inArea.Left + scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - (blockSaving_textPos.Height) * 1f));
 
                     text = String.Format("{0}%", grapeSteped[i]);
                     SizeF tapeSavings_textPos = e.Graphics.MeasureString(text, percentFont);
@@ -326,6 +335,12 @@ namespace ISMainUI
 
                     ISProxy.CExports.BlockSavingForSample(((sender as PrintDocument).PrinterSettings.PrinterName), e.Graphics, new RectangleF(bounds.Left, kidPos.Y, bounds.Width, inkLevelH), grapeSteped[i]);
                 }
+
+                textFont3.Dispose();
+                textFont1.Dispose();
+                percentFont.Dispose();
+                ch_bar.Dispose();
+                ch_kid.Dispose();
             }
         }
     }

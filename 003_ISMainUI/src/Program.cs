@@ -329,15 +329,9 @@ namespace ISMainUI
 
 		private static frmMain GetMainForm()
 		{
-			frmMain main = null;
-			foreach (Form form in Application.OpenForms)
-			{
-				if (form is frmMain)
-				{
-					main = form as frmMain;
-					break;
-				}
-			}
+			// Called from the event thread: unlike enumerating it, the collection's name lookup
+			// locks against the UI thread opening or closing a form meanwhile.
+			frmMain main = Application.OpenForms["frmMain"] as frmMain;
 			return main;
 		}
 
