@@ -36,37 +36,48 @@ namespace ISSupport
         {
             Track(screenName, HitType.@event, category, action, label, value);
             // Only one sender thread runs at a time; it is started here and keeps going while hits
-            // remain queued.
-            if (mSendThread == null)
+            // remain queued. The check is made under the list's lock, as is the sender's last look
+            // at an empty list, so a hit queued meanwhile always finds a sender.
+            lock (mTrackList)
             {
-                ThreadStart tstart = new ThreadStart(() =>
-                    {
-                        while (mTrackList.Count > 0)
+                if (mSendThread == null)
+                {
+                    ThreadStart tstart = new ThreadStart(() =>
                         {
-                            try
+                            while (true)
                             {
-                                int trackListCount = mTrackList.Count;
-                                SendTrackOne();
-                                // An unchanged count means the head hit was not delivered, so the
-                                // loop waits a second and retries that same hit; the loop ends
-                                // only once every queued hit is sent.
-                                if (trackListCount == mTrackList.Count)
+                                lock (mTrackList)
                                 {
-                                    Thread.Sleep(1000);
+                                    // Cleared so the next TrackEvent starts a fresh thread once the
+                                    // queue has drained.
+                                    if (mTrackList.Count == 0)
+                                    {
+                                        mSendThread = null;
+                                        return;
+                                    }
+                                }
+                                try
+                                {
+                                    int trackListCount = mTrackList.Count;
+                                    SendTrackOne();
+                                    // An unchanged count means the head hit was not delivered, so the
+                                    // loop waits a second and retries that same hit; the loop ends
+                                    // only once every queued hit is sent.
+                                    if (trackListCount == mTrackList.Count)
+                                    {
+                                        Thread.Sleep(1000);
+                                    }
+                                }
+                                catch
+                                {
+                                    // ignore
                                 }
                             }
-                            catch
-                            {
-                                // ignore
-                            }
-                        }
-                        // Cleared so the next TrackEvent starts a fresh thread once the queue has
-                        // drained.
-                        mSendThread = null;
-                    });
-                mSendThread = new Thread(tstart);
-                mSendThread.IsBackground = true;
-                mSendThread.Start();
+                        });
+                    mSendThread = new Thread(tstart);
+                    mSendThread.IsBackground = true;
+                    mSendThread.Start();
+                }
             }
         }
 
