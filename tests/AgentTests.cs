@@ -45,7 +45,7 @@ namespace InkSaver.Tests
                 {
                     local.SetValue("UseInkSaver", 0);
                 }
-                // Too long a name for the user's own key: its copy fails, so it must stay.
+                // With its path, this name is too long for Mono's registry: its copy fails, so it must stay.
                 using (var failing = printers.CreateSubKey(new string('p', 240)))
                 {
                     failing.SetValue("InkLevel", 40);
