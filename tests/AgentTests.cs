@@ -14,7 +14,7 @@ namespace InkSaver.Tests
     /// </summary>
     public class AgentTests : IsolatedTest
     {
-        private static readonly string Agent = Built(@"002_ISIEAgent/bin/Debug/net48/ISIEAgent.exe");
+        private static readonly string Agent = Built(@"ISIEAgent/bin/Debug/net48/ISIEAgent.exe");
 
         private static string ProtectedArea()
         {

@@ -19,7 +19,7 @@ namespace InkSaver.Tests
 {
     public class MainUITests : IsolatedTest
     {
-        private static readonly string MainUI = Built(@"003_ISMainUI/bin/Debug/net48/ISMainUI.exe");
+        private static readonly string MainUI = Built(@"ISMainUI/bin/Debug/net48/ISMainUI.exe");
         private static readonly string TSConfigFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"TSaver3\Config");
         private static readonly Type ProgramType = typeof(frmMain).Assembly.GetType("ISMainUI.Program");
 
