@@ -146,7 +146,7 @@ namespace ISIEAgent
 					// one stays in place for a later run.
 					Common.IgnoreError(delegate()
 					{
-						Settings.PerUser.PerPrinter appPerPrinterSetting = Settings.PerUser.PrinterSettigns(printer);
+						Settings.PerUser.PerPrinter appPerPrinterSetting = Settings.PerUser.PrinterSettings(printer);
 						using (RegistryKey k = key.OpenSubKey(subkey))
 						{
 							appPerPrinterSetting.CopyFromRegistry(k);

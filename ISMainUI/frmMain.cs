@@ -68,7 +68,7 @@ namespace ISMainUI
                 if (dialog.DialogResult == DialogResult.OK)
                 {
                     Common.InkSavingSettings setting = dialog.SavingSetting;
-                    Settings.PerUser.PerPrinter perPrinter = Settings.PerUser.PrinterSettigns(printer);
+                    Settings.PerUser.PerPrinter perPrinter = Settings.PerUser.PrinterSettings(printer);
                     perPrinter.UseInkSaver = setting.UseInkSaver;
                     perPrinter.InkLevel = setting.InkLevel;
                     perPrinter.PromptPerJob = setting.PromptPerJob;
@@ -88,7 +88,7 @@ namespace ISMainUI
         /// </summary>
         public void UpdateNotifyIcon()
         {
-            bool saving = Settings.PerUser.SavingStatus && Settings.PerUser.PrinterSettigns(GetDefaultPrinter()).UseInkSaver;
+            bool saving = Settings.PerUser.SavingStatus && Settings.PerUser.PrinterSettings(GetDefaultPrinter()).UseInkSaver;
             notifyIcon.Icon = saving ? Resources.IDI_ICON_APP_16 : Resources.IDI_ICON_DISABLE_INK;
         }
 

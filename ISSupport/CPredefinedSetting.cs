@@ -64,7 +64,7 @@ namespace ISSupport
             // holds the stored instance.
             if (inNo == 0)
             {
-                var pps = Settings.PerUser.PrinterSettigns(inPrinterName);
+                var pps = Settings.PerUser.PrinterSettings(inPrinterName);
                 return new Common.InkSavingSettings()
                 {
                     InkLevel = pps.InkLevel,

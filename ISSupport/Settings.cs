@@ -51,7 +51,7 @@ namespace ISSupport
                 set { SetValue(Registry.CurrentUser, cRegistryPath, "SavingStatus", value); }
             }
 
-            public static PerPrinter PrinterSettigns(string inPrinter)
+            public static PerPrinter PrinterSettings(string inPrinter)
             {
                 return new PerPrinter(cRegistryPath + @"\ISPrinters\" + Common.EncodeSharedPrinter(inPrinter));
             }

@@ -54,11 +54,11 @@ namespace InkSaver.Tests
 
             Run(Agent, "copybackieregistry");
 
-            var shared2 = Settings.PerUser.PrinterSettigns(@"\\server\printer");
+            var shared2 = Settings.PerUser.PrinterSettings(@"\\server\printer");
             Assert.Equal(60, shared2.InkLevel);
             Assert.True(shared2.ForceMonochrome);
             Assert.True(shared2.UseInkSaver);
-            Assert.False(Settings.PerUser.PrinterSettigns("Local").UseInkSaver);
+            Assert.False(Settings.PerUser.PrinterSettings("Local").UseInkSaver);
             using (var printers = Registry.CurrentUser.OpenSubKey(area + @"\ISPrinters"))
             {
                 Assert.Equal(new[] { new string('p', 240) }, printers.GetSubKeyNames());

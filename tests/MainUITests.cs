@@ -156,7 +156,7 @@ namespace InkSaver.Tests
         [Fact]
         public void SettingsOpenForTheDefaultPrinterAndOKWritesThemBack()
         {
-            var printer = Settings.PerUser.PrinterSettigns(new System.Drawing.Printing.PrinterSettings().PrinterName);
+            var printer = Settings.PerUser.PrinterSettings(new System.Drawing.Printing.PrinterSettings().PrinterName);
             printer.InkLevel = 40;
             printer.Duplex = true;
             printer.SavingMethod = SavingMethodType.Tiling;

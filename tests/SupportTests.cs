@@ -76,7 +76,7 @@ namespace InkSaver.Tests
         [Fact]
         public void ConfirmSettingsComeFromThePrinterOrTheApplication()
         {
-            var printer = Settings.PerUser.PrinterSettigns(@"\\server\printer");
+            var printer = Settings.PerUser.PrinterSettings(@"\\server\printer");
             printer.InkLevel = 60;
             printer.ForceMonochrome = true;
             printer.SavingMethod = SavingMethodType.Tiling;
@@ -163,7 +163,7 @@ namespace InkSaver.Tests
         [Fact]
         public void AbsentSettingsReadAsDefaults()
         {
-            var printer = Settings.PerUser.PrinterSettigns("Any");
+            var printer = Settings.PerUser.PrinterSettings("Any");
             Assert.True(printer.UseInkSaver);
             Assert.Equal(25, printer.InkLevel);
             Assert.True(printer.PromptPerJob);
