@@ -104,7 +104,7 @@ namespace ISSupport
         }
 
         #region private
-        static string UserAgent
+        static string TrackingID
         {
             get
             {
@@ -173,8 +173,8 @@ namespace ISSupport
             Dictionary<string, string> post = new Dictionary<string, string>()
             {
                 {"v", "1"},
-                //コードを識別する为に取得したトラッキングIDを指定。
-                {"tid", UserAgent},
+                //コードを識別する為に取得したトラッキングIDを指定。
+                {"tid", TrackingID},
                 //ユーザーを識別するために取得した匿名化されたクライアントIDを指定。
                 {"cid", ClientID},
                 //現在のアプリケーションのバージョンを示す。
