@@ -47,11 +47,11 @@ namespace ISMainUI
 
 		static void FindAndForegroundWindow(string inTitle)
 		{
-			IntPtr scrnShot = FindWindow(null, inTitle);
-			if (scrnShot == IntPtr.Zero) scrnShot = FindWindow("#32770", inTitle);
-			if (scrnShot != IntPtr.Zero)
+			IntPtr window = FindWindow(null, inTitle);
+			if (window == IntPtr.Zero) window = FindWindow("#32770", inTitle);
+			if (window != IntPtr.Zero)
 			{
-				SetForegroundWindow(scrnShot);
+				SetForegroundWindow(window);
 			}
 		}
 
@@ -138,7 +138,7 @@ namespace ISMainUI
 				            {
 				                switch (WaitHandle.WaitAny(new WaitHandle[] { exitEvent, openEvent, configurationChanged }))
 				                {
-				                    case 258:
+				                    case WaitHandle.WaitTimeout:
 				                        return;
 				                    case 0:
 				                        Application.Exit();
@@ -196,7 +196,7 @@ namespace ISMainUI
             return result;
 		}
 
-		private static void UpdateTSConfig(string inConnfigPath)
+		private static void UpdateTSConfig(string inConfigPath)
 		{
 			const string line = "\"*\"";
 			const string head = "#ISBegin";
@@ -205,13 +205,13 @@ namespace ISMainUI
 			Common.IgnoreError(delegate() {
 
 				{
-					string configFile = Path.Combine(inConnfigPath, "TSInkToner.txt");
+					string configFile = Path.Combine(inConfigPath, "TSInkToner.txt");
 					Directory.CreateDirectory(Path.GetDirectoryName(configFile));
 					File.WriteAllText(configFile, "0:" + line + "\r\n", Encoding.ASCII);
 				}
 
 				{
-					string configFile = Path.Combine(inConnfigPath, "TSkipApp.txt");
+					string configFile = Path.Combine(inConfigPath, "TSkipApp.txt");
 					List<string> newContent = Common.ExcludeTSApplicationList();
 					newContent.Insert(0, head);
 					newContent.Add(tail);
@@ -245,19 +245,19 @@ namespace ISMainUI
 			});
 		}
 
-		private static void UpdateTSConfigForR4Later(string inConnfigPath)
+		private static void UpdateTSConfigForR4Later(string inConfigPath)
 		{
 			Common.IgnoreError(delegate() {
-				string configFile = Path.Combine(inConnfigPath, "TSConfig.ini");
+				string configFile = Path.Combine(inConfigPath, "TSConfig.ini");
 				Directory.CreateDirectory(Path.GetDirectoryName(configFile));
 
-				char[] ret1 = new char[5000];
-				uint retLen1 = NativeMethods.GetPrivateProfileSection("inktoner", ret1, ret1.Length, configFile);
-				string org1 = new string(ret1, 0, (int)retLen1);
-				string[] items1 = org1.Trim('\0').Split('\0');
-				if (Array.Exists(items1, delegate(string X) { return X.StartsWith("entry=0:\"*\""); }) == false)
+				char[] ret = new char[5000];
+				uint retLen = NativeMethods.GetPrivateProfileSection("inktoner", ret, ret.Length, configFile);
+				string org = new string(ret, 0, (int)retLen);
+				string[] items = org.Trim('\0').Split('\0');
+				if (Array.Exists(items, delegate(string X) { return X.StartsWith("entry=0:\"*\""); }) == false)
 				{
-					NativeMethods.WritePrivateProfileSection("inktoner", "entry=0:\"*\"\0" + org1, configFile);
+					NativeMethods.WritePrivateProfileSection("inktoner", "entry=0:\"*\"\0" + org, configFile);
 				}
 
 				CopyDriverInfoToTSConfig(configFile, Common.ExcludeTSApplicationList(), "skipapp", "skip");
@@ -331,8 +331,7 @@ namespace ISMainUI
 		{
 			// Called from the event thread: unlike enumerating it, the collection's name lookup
 			// locks against the UI thread opening or closing a form meanwhile.
-			frmMain main = Application.OpenForms["frmMain"] as frmMain;
-			return main;
+			return Application.OpenForms["frmMain"] as frmMain;
 		}
 
         private static void ProcessArguments()
