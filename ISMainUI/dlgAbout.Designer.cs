@@ -26,7 +26,7 @@ namespace ISMainUI
             {
                 return;
             }
-            Common.GAScreen((Form)this, Common.ScreenName.About);
+            Common.GAScreen(this, Common.ScreenName.About);
 
             this.Visible = false;    // 大きさを調べるときにちらつくので一時的に見えなくする
             //回転体のときは画像サイズは1倍か2倍になるので、ClientSizeにサイズが合っていないことがある
