@@ -39,23 +39,23 @@ namespace ISSupport
         /// </summary>
         private static String[] GetPredefinedList(bool inAddEditItem, String inApplicationName)
         {
-            var lold = new List<String>();
+            var names = new List<String>();
             if (inAddEditItem)
-                lold.Add("登録済み設定から選択");
+                names.Add("登録済み設定から選択");
 
             if (!String.IsNullOrEmpty(inApplicationName))
-                lold.Add("プリンタの標準設定");
+                names.Add("プリンタの標準設定");
             if (!String.IsNullOrEmpty(inApplicationName))
-                lold.Add("アプリケーションの標準設定");
+                names.Add("アプリケーションの標準設定");
 
             var l = PredefinedList;
             foreach (var s in l)
-                lold.Add(s.Name);
+                names.Add(s.Name);
 
             if (inAddEditItem)
-                lold.Add("<編集...>");
+                names.Add("<編集...>");
 
-            return lold.ToArray();
+            return names.ToArray();
         }
 
         public static Common.InkSavingSettings GetPredefinedSettingsForConfirm(int inNo, String inPrinterName, String inApplicationName)
@@ -112,13 +112,13 @@ namespace ISSupport
             {
                 if (!mPredefinedListInitialized)
                 {
-                    // The flag is set before loading because InitializePredefineSettings reads
+                    // The flag is set before loading because InitializePredefinedSettings reads
                     // PredefinedList itself. Setting it first makes that read return the same list
                     // instead of recursing.
                     mPredefinedListInitialized = true;
 
                     if (!Load())
-                        InitializePredefineSettings();
+                        InitializePredefinedSettings();
                 }
                 return mPredefinedList;
             }
@@ -155,7 +155,7 @@ namespace ISSupport
         /// Built-in presets, used only when no preset file could be loaded. They are not saved
         /// until SetPredefinedSettingsList runs.
         /// </summary>
-        private static void InitializePredefineSettings()
+        private static void InitializePredefinedSettings()
         {
             var pl = PredefinedList;
 
@@ -255,8 +255,6 @@ namespace ISSupport
         
         private static bool Load()
         {
-            Common.Action act = null;
-
             bool ret = false;
 
             String filename = GetPredefinedFilename();
@@ -269,46 +267,41 @@ namespace ISSupport
 
             if (File.Exists(filename))
             {
-                if (act == null)
+                Common.IgnoreError(() =>
                 {
-                    act = () =>
+                    var nisl = new List<Common.NamedInkSavingSettings>();
+
+                    var doc = new System.Xml.XmlDocument();
+                    // No resolver is set, so the document cannot pull in external DTDs or
+                    // entities while loading.
+                    doc.XmlResolver = null;
+                    doc.Load(filename);
+                    var nl = doc.SelectNodes("//InkSavingSetting");
+                    foreach (System.Xml.XmlNode n in nl)
                     {
-                        var nisl = new List<Common.NamedInkSavingSettings>();
+                        var nis = new Common.NamedInkSavingSettings();
+                        // Name, UseInkSaver, PromptPerJob, ForceMonochrome and InkLevel are
+                        // required. Boolean.Parse accepts the "True"/"False" text that Save
+                        // writes.
+                        nis.Name = n.Attributes["Name"].Value;
+                        nis.UseInkSaver = Boolean.Parse(n.Attributes["UseInkSaver"].Value);
+                        nis.PromptPerJob = Boolean.Parse(n.Attributes["PromptPerJob"].Value);
+                        nis.ForceMonochrome = Boolean.Parse(n.Attributes["ForceMonochrome"].Value);
+                        nis.InkLevel = Int32.Parse(n.Attributes["InkLevel"].Value);
 
-                        var doc = new System.Xml.XmlDocument();
-                        // No resolver is set, so the document cannot pull in external DTDs or
-                        // entities while loading.
-                        doc.XmlResolver = null;
-                        doc.Load(filename);
-                        var nl = doc.SelectNodes("//InkSavingSetting");
-                        foreach (System.Xml.XmlNode n in nl)
-                        {
-                            var nis = new Common.NamedInkSavingSettings();
-                            // Name, UseInkSaver, PromptPerJob, ForceMonochrome and InkLevel are
-                            // required. Boolean.Parse accepts the "True"/"False" text that Save
-                            // writes.
-                            nis.Name = n.Attributes["Name"].Value;
-                            nis.UseInkSaver = Boolean.Parse(n.Attributes["UseInkSaver"].Value);
-                            nis.PromptPerJob = Boolean.Parse(n.Attributes["PromptPerJob"].Value);
-                            nis.ForceMonochrome = Boolean.Parse(n.Attributes["ForceMonochrome"].Value);
-                            nis.InkLevel = Int32.Parse(n.Attributes["InkLevel"].Value);
+                        // 1.0.9までではインク節約までしかなかったので、節約の設定がされていない可能性がある。
+                        nis.SavingMethod = Common.GetXmlAttr(n, "SavingMethod", nis.SavingMethod);
+                        
+                        nisl.Add(nis);
+                    }
 
-                            // 1.0.9までではインク節約までしかなかったので、节约の設定がされていない可能性がある。
-                            nis.SavingMethod = Common.GetXmlAttr(n, "SavingMethod", nis.SavingMethod);
-                            
-                            nisl.Add(nis);
-                        }
-
-                        // The list is replaced only after every node parsed. If any attribute is
-                        // missing or malformed, the exception is swallowed by IgnoreError, the
-                        // current list stays as it was, and ret stays false, so the built-in
-                        // presets are used.
-                        mPredefinedList = nisl;
-                        ret = true;
-                    };
-                }
-
-                Common.IgnoreError(act);
+                    // The list is replaced only after every node parsed. If any attribute is
+                    // missing or malformed, the exception is swallowed by IgnoreError, the
+                    // current list stays as it was, and ret stays false, so the built-in
+                    // presets are used.
+                    mPredefinedList = nisl;
+                    ret = true;
+                });
             }
             return ret;
         }
