@@ -104,8 +104,6 @@ namespace ISSupport
 
         private bool Load()
         {
-            Common.Action performLoad = null;
-
             bool result = false;
 
             var filename = GetFilename();
@@ -119,35 +117,32 @@ namespace ISSupport
 
             if (File.Exists(filename))
             {
-                if (performLoad == null)
-                    performLoad = () =>
-                    {
-                        var list = new List<Common.NamedInkSavingSettings>();
-
-                        var xml = new XmlDocument();
-                        xml.XmlResolver = null;
-                        xml.Load(filename);
-
-                        var elemSettings = xml.SelectNodes("//InkSavingSetting");
-
-                        foreach (XmlNode elem in elemSettings)
-                        {
-                            var newSetting = LoadInkSavingSettingsFromElement(elem);
-                            
-                            list.Add(newSetting);
-                        }
-
-                        // The list is swapped in only after every element parsed, so one bad entry
-                        // discards the whole file rather than leaving a partial list.
-                        mAppDefaultList = list;
-
-                        result = true;
-                    };
-
                 // Any exception while reading or parsing the file is handed to IgnoreError, so a
                 // malformed file or entry leaves the list empty and Load returns false instead of
                 // throwing.
-                Common.IgnoreError(performLoad);
+                Common.IgnoreError(() =>
+                {
+                    var list = new List<Common.NamedInkSavingSettings>();
+
+                    var xml = new XmlDocument();
+                    xml.XmlResolver = null;
+                    xml.Load(filename);
+
+                    var elemSettings = xml.SelectNodes("//InkSavingSetting");
+
+                    foreach (XmlNode elem in elemSettings)
+                    {
+                        var newSetting = LoadInkSavingSettingsFromElement(elem);
+                        
+                        list.Add(newSetting);
+                    }
+
+                    // The list is swapped in only after every element parsed, so one bad entry
+                    // discards the whole file rather than leaving a partial list.
+                    mAppDefaultList = list;
+
+                    result = true;
+                });
             }
 
             return result;
@@ -168,12 +163,12 @@ namespace ISSupport
 
             // NupCount uses TryParse, so a non-numeric value leaves it at zero instead of failing
             // the load like the other attributes.
-            int.TryParse(elem.Attributes["NupCount"].Value.ToString(), out newSetting.NupCount);
+            int.TryParse(elem.Attributes["NupCount"].Value, out newSetting.NupCount);
 
             newSetting.InkLevel = int.Parse(elem.Attributes["InkLevel"].Value);
             // SavingMethod is optional; when the attribute is absent the default already on the
             // new object is kept.
-            newSetting.SavingMethod = (Common.GetXmlAttr(elem, "SavingMethod", newSetting.SavingMethod));
+            newSetting.SavingMethod = Common.GetXmlAttr(elem, "SavingMethod", newSetting.SavingMethod);
 
             return newSetting;
         }
