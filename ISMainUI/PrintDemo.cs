@@ -10,8 +10,8 @@ namespace ISMainUI
 {
     class PrintDemo
     {
-        private const int LOG_PAGE_HIGHT = 242;
-        private const int LOG_HEADER_HIGHT = 9;
+        private const int LOG_PAGE_HEIGHT = 242;
+        private const int LOG_HEADER_HEIGHT = 9;
 
         private const int TITLE_PART_HEADER = 76;
         private const int PAGE_LENGTH = 192;
@@ -20,10 +20,10 @@ namespace ISMainUI
         private const int KIDS_PART = 48;
 
         private const int HP_BLOCKS = 8;
-        private const int LOG_LETTER_PAGE_HIGHT = 5;
+        private const int LOG_LETTER_PAGE_HEIGHT = 5;
         private const int TEXT_PART = 75;
-        private const int LOG_LETTER_TINY_PAGE_HIGHT = 4;
-        private const int LOG_LETTER_HUGE_PAGE_HIGHT = 6;
+        private const int LOG_LETTER_TINY_PAGE_HEIGHT = 4;
+        private const int LOG_LETTER_HUGE_PAGE_HEIGHT = 6;
         private const int LOG_PAGE_LENGTH = 192;
         private const int LOG_LETTER_HUGE_PAGE_LENGTH = 13;
         private const int START_TEXT = 113;
@@ -37,7 +37,7 @@ namespace ISMainUI
             using (PrintDocument doc = new PrintDocument())
             {
                 doc.PrinterSettings.PrinterName = inPrinterName;
-                if (true == inForceMonochrome)
+                if (inForceMonochrome)
                 {
             		doc.DefaultPageSettings.Color = false;
                 }
@@ -172,19 +172,19 @@ namespace ISMainUI
         );
 
 
-                float printableAreaLeftPixelPerInch =  0.39370078f * Native.GetDeviceCaps(hdc, Native.DeviceCap.LOGPIXELSX);
-                float printableAreaTopPixelPerInch = 0.39370078f * Native.GetDeviceCaps(hdc, Native.DeviceCap.LOGPIXELSY);
+                float printableAreaLeft =  0.39370078f * Native.GetDeviceCaps(hdc, Native.DeviceCap.LOGPIXELSX);
+                float printableAreaTop = 0.39370078f * Native.GetDeviceCaps(hdc, Native.DeviceCap.LOGPIXELSY);
 
-                float printableAreaWidthPixelPerInch = (Native.GetDeviceCaps(hdc, Native.DeviceCap.PHYSICALWIDTH) - printableAreaLeftPixelPerInch * 2);
-                float printableAreaHeightPixelPerInch = (Native.GetDeviceCaps(hdc, Native.DeviceCap.PHYSICALHEIGHT) - printableAreaTopPixelPerInch * 2);
+                float printableAreaWidth = (Native.GetDeviceCaps(hdc, Native.DeviceCap.PHYSICALWIDTH) - printableAreaLeft * 2);
+                float printableAreaHeight = (Native.GetDeviceCaps(hdc, Native.DeviceCap.PHYSICALHEIGHT) - printableAreaTop * 2);
 
 
 
                 RectangleF printableArea = new RectangleF(
-                            printableAreaLeftPixelPerInch,
-                            printableAreaTopPixelPerInch,
-                            printableAreaWidthPixelPerInch,
-                            printableAreaHeightPixelPerInch
+                            printableAreaLeft,
+                            printableAreaTop,
+                            printableAreaWidth,
+                            printableAreaHeight
                         );
 
                 marginBounds.Intersect(printableArea);
@@ -194,21 +194,21 @@ namespace ISMainUI
                 e.Graphics.ReleaseHdc();
             }
 
-            RectangleF inArea = marginBounds;
+            RectangleF area = marginBounds;
 
 
-            RectangleF inAreaHeader = inArea;
-            inAreaHeader.Height = inArea.Height * LOG_HEADER_HIGHT / LOG_PAGE_HIGHT;
+            RectangleF headerArea = area;
+            headerArea.Height = area.Height * LOG_HEADER_HEIGHT / LOG_PAGE_HEIGHT;
 
-            float scale = inAreaHeader.Width;
-            string inStampPath = ISSupport.Settings.PerMachine.PagePath;
-            if (String.IsNullOrEmpty(inStampPath) == false)
+            float scale = headerArea.Width;
+            string pagePath = ISSupport.Settings.PerMachine.PagePath;
+            if (String.IsNullOrEmpty(pagePath) == false)
             {
 
                 String text = Common.ReplaceAppMacro(ISSupport.Properties.Resources.IDS_STRING_DEMO_PAGE);
 
-                RectangleF titleArea = inAreaHeader;
-                titleArea.Width = inAreaHeader.Width * TITLE_PART_HEADER / PAGE_LENGTH;
+                RectangleF titleArea = headerArea;
+                titleArea.Width = headerArea.Width * TITLE_PART_HEADER / PAGE_LENGTH;
                 titleArea.Inflate(-5, 0);
 
                 Font font = null;
@@ -227,10 +227,10 @@ namespace ISMainUI
 
 
                 text = ISSupport.Properties.Resources.IDS_STRING_DEMO_SMALL;
-                RectangleF textArea = inAreaHeader;
-                textArea.Width = inAreaHeader.Width * TEXT_PART_HEADER / PAGE_LENGTH;
+                RectangleF textArea = headerArea;
+                textArea.Width = headerArea.Width * TEXT_PART_HEADER / PAGE_LENGTH;
                 textArea.Offset(
-                    inAreaHeader.Width * TITLE_PART_HEADER / PAGE_LENGTH + 100, 20);
+                    headerArea.Width * TITLE_PART_HEADER / PAGE_LENGTH + 100, 20);
 
                 font = FindFitFont(e.Graphics, textArea.Size, text, SystemFonts.MenuFont);
                 using (font)
@@ -244,7 +244,7 @@ namespace ISMainUI
 
 
 
-                float block_pitch = (inArea.Bottom - inAreaHeader.Bottom) / HP_BLOCKS;
+                float block_pitch = (area.Bottom - headerArea.Bottom) / HP_BLOCKS;
                 int block_count = HP_BLOCKS;
                 float kidH = scale * KIDS_PART / PAGE_LENGTH;
 
@@ -256,7 +256,7 @@ namespace ISMainUI
                 float kidW = ch_kid.Width;
                 float kidH_real = ch_kid.Height;
 
-                float resizedF = kidW > 0 ? ((float)kidH_real / (float)kidW) : (barW > 0 ? ((float)barH / (float)barW) : 0);
+                float resizedF = kidW > 0 ? (kidH_real / kidW) : (barW > 0 ? (barH / barW) : 0);
                 float inkLevelH = kidH * resizedF;
 
                 if (inkLevelH == 0)
@@ -269,7 +269,7 @@ namespace ISMainUI
 
                 inkLevelH = inkLevelH > block_pitch * 25 / 32 ? block_pitch * 25 / 32 : inkLevelH;
 
-                float block_interval = (inArea.Bottom - inArea.Top) / (LOG_LETTER_HUGE_PAGE_HIGHT * 8);
+                float block_interval = (area.Bottom - area.Top) / (LOG_LETTER_HUGE_PAGE_HEIGHT * 8);
                 float textArea_X = scale * 75 / PAGE_LENGTH;
                 float percentTextArea_X = scale * 82 / PAGE_LENGTH;
 
@@ -277,7 +277,7 @@ namespace ISMainUI
                 text = ISSupport.Properties.Resources.IDS_STRING_LINE_3;
                 Font textFont3 = FindFitFont(e.Graphics, new SizeF(textArea_X, block_interval), text, SystemFonts.MenuFont);
 
-                block_interval = (inArea.Bottom - inArea.Top) / 60;
+                block_interval = (area.Bottom - area.Top) / 60;
                 Font textFont1;
                 using (Font baseFont = new Font(SystemFonts.MenuFont, FontStyle.Bold))
                 {
@@ -286,7 +286,7 @@ namespace ISMainUI
                 }
 
 
-                block_interval = (inArea.Bottom - inArea.Top) / 40;
+                block_interval = (area.Bottom - area.Top) / 40;
                 Font percentFont;
                 float percentWid = scale * 13 / PAGE_LENGTH;
                 using (Font baseFont = new Font(SystemFonts.MenuFont, FontStyle.Bold))
@@ -295,45 +295,45 @@ namespace ISMainUI
                     percentFont = FindFitFont(e.Graphics, new SizeF(percentWid, block_interval), text, baseFont);
                 }
 
-                RectangleF bounds = inArea;
+                RectangleF bounds = area;
 
                 for (int i = 0; i < block_count; i++)
                 {
-                    PointF barPos = new PointF(inArea.Left + scale * START_BARS / PAGE_LENGTH, (float)inAreaHeader.Bottom + (float)block_pitch * i + (block_pitch - inkLevelH));
+                    PointF barPos = new PointF(area.Left + scale * START_BARS / PAGE_LENGTH, headerArea.Bottom + block_pitch * i + (block_pitch - inkLevelH));
                     e.Graphics.DrawImage(ch_bar, new RectangleF((int)barPos.X, (int)barPos.Y, scale * BARS_PART / PAGE_LENGTH, inkLevelH));
 
-                    PointF kidPos = new PointF(inArea.Left + scale * START_KIDS / PAGE_LENGTH, (float)inAreaHeader.Bottom + (float)block_pitch * i + (block_pitch - inkLevelH));
+                    PointF kidPos = new PointF(area.Left + scale * START_KIDS / PAGE_LENGTH, headerArea.Bottom + block_pitch * i + (block_pitch - inkLevelH));
                     e.Graphics.DrawImage(ch_kid, new RectangleF((int)kidPos.X, (int)kidPos.Y, scale * KIDS_PART / PAGE_LENGTH, inkLevelH));
 
-                    int[] grapeSteped = { 0, 5, 10, 20, 30, 40, 50, 75 };
-                    text = String.Format("{0} {2}% {1}", ISSupport.Properties.Resources.IDS_STRING_LINE_1_A, ISSupport.Properties.Resources.IDS_STRING_LINE_1_B, grapeSteped[i]);
-                    SizeF blockSaving_textPos = e.Graphics.MeasureString(text, textFont1);
-                    e.Graphics.DrawString(text, textFont1, Brushes.Black, new PointF(inArea.Left + scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - blockSaving_textPos.Height * 4.8f));
+                    int[] savingSteps = { 0, 5, 10, 20, 30, 40, 50, 75 };
+                    text = String.Format("{0} {2}% {1}", ISSupport.Properties.Resources.IDS_STRING_LINE_1_A, ISSupport.Properties.Resources.IDS_STRING_LINE_1_B, savingSteps[i]);
+                    SizeF lineTextSize = e.Graphics.MeasureString(text, textFont1);
+                    e.Graphics.DrawString(text, textFont1, Brushes.Black, new PointF(area.Left + scale * START_TEXT / PAGE_LENGTH, (kidPos.Y + inkLevelH) - lineTextSize.Height * 4.8f));
 
                     text = ISSupport.Common.ReplaceAppMacro(ISSupport.Properties.Resources.IDS_STRING_LINE_2);
-                    blockSaving_textPos = e.Graphics.MeasureString(text, textFont3);
-                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(inArea.Left + scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - blockSaving_textPos.Height * 3.2f));
+                    lineTextSize = e.Graphics.MeasureString(text, textFont3);
+                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(area.Left + scale * START_TEXT / PAGE_LENGTH, (kidPos.Y + inkLevelH) - lineTextSize.Height * 3.2f));
 
 
 
 
                     text = ISSupport.Properties.Resources.IDS_STRING_LINE_3;
-                    blockSaving_textPos = e.Graphics.MeasureString(text, textFont3);
-                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(inArea.Left + scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - blockSaving_textPos.Height * 2.1f));
+                    lineTextSize = e.Graphics.MeasureString(text, textFont3);
+                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(area.Left + scale * START_TEXT / PAGE_LENGTH, (kidPos.Y + inkLevelH) - lineTextSize.Height * 2.1f));
 
                     text = ISSupport.Properties.Resources.IDS_STRING_LINE_4;
-                    blockSaving_textPos = e.Graphics.MeasureString(text, textFont3);
-                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(inArea.Left + scale * START_TEXT / PAGE_LENGTH, (float)(kidPos.Y + inkLevelH) - (blockSaving_textPos.Height) * 1f));
+                    lineTextSize = e.Graphics.MeasureString(text, textFont3);
+                    e.Graphics.DrawString(text, textFont3, Brushes.Black, new PointF(area.Left + scale * START_TEXT / PAGE_LENGTH, (kidPos.Y + inkLevelH) - (lineTextSize.Height) * 1f));
 
-                    text = String.Format("{0}%", grapeSteped[i]);
-                    SizeF tapeSavings_textPos = e.Graphics.MeasureString(text, percentFont);
-                    e.Graphics.DrawString(text, percentFont, Brushes.Black, new PointF(inArea.Left + scale * SAVINGS_PART / PAGE_LENGTH / 2 - (tapeSavings_textPos.Width / 2), (int)(kidPos.Y + inkLevelH - blockSaving_textPos.Height) - tapeSavings_textPos.Height - tapeSavings_textPos.Height));
+                    text = String.Format("{0}%", savingSteps[i]);
+                    SizeF percentTextSize = e.Graphics.MeasureString(text, percentFont);
+                    e.Graphics.DrawString(text, percentFont, Brushes.Black, new PointF(area.Left + scale * SAVINGS_PART / PAGE_LENGTH / 2 - (percentTextSize.Width / 2), (int)(kidPos.Y + inkLevelH - lineTextSize.Height) - percentTextSize.Height - percentTextSize.Height));
 
                     text = ISSupport.Properties.Resources.IDS_STRING_SAVINGS;
-                    SizeF noMarkBlockSaving_textPos = e.Graphics.MeasureString(text, textFont1);
-                    e.Graphics.DrawString(text, textFont1, Brushes.Black, new PointF(inArea.Left + scale * SAVINGS_PART / PAGE_LENGTH / 2 - (noMarkBlockSaving_textPos.Width / 2), (int)(kidPos.Y + inkLevelH - blockSaving_textPos.Height) - tapeSavings_textPos.Height));
+                    SizeF savingsTextSize = e.Graphics.MeasureString(text, textFont1);
+                    e.Graphics.DrawString(text, textFont1, Brushes.Black, new PointF(area.Left + scale * SAVINGS_PART / PAGE_LENGTH / 2 - (savingsTextSize.Width / 2), (int)(kidPos.Y + inkLevelH - lineTextSize.Height) - percentTextSize.Height));
 
-                    ISProxy.CExports.BlockSavingForSample(((sender as PrintDocument).PrinterSettings.PrinterName), e.Graphics, new RectangleF(bounds.Left, kidPos.Y, bounds.Width, inkLevelH), grapeSteped[i]);
+                    ISProxy.CExports.BlockSavingForSample(((sender as PrintDocument).PrinterSettings.PrinterName), e.Graphics, new RectangleF(bounds.Left, kidPos.Y, bounds.Width, inkLevelH), savingSteps[i]);
                 }
 
                 textFont3.Dispose();
