@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Microsoft.Win32;
-using ISIEAgent;
 using ISProxy;
 using ISSupport;
 
